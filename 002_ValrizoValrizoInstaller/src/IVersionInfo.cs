@@ -1,0 +1,20 @@
+using Valrizo.ValrizoInstaller.Interfaces;
+
+namespace Valrizo.ValrizoInstaller
+{
+    public interface IVersionInfo
+    {
+        public string VersionId { get; set; }
+        public string Language { get; set; }
+        public string DownloadUrl { get; set; }
+        public string DisplayName { get; set; }
+        public string ApiVersionMin { get; set; }
+        public string ApiVersionMax { get; set; }
+        /// <summary>
+        /// Each version has its own LifecycleState, separate from the one on IProductInfo.
+        /// </summary>
+        public LifecycleState LifecycleState { get; set; }
+        public string GroupNumber { get; set; }
+        public string UpgradeCode { get; set; }
+    }
+}

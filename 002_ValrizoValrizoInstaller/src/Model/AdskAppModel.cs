@@ -1,0 +1,8 @@
+namespace Valrizo.ValrizoInstaller.Model
+{
+    public class AdskAppModel{
+        public AdskAppModel()
+        {
+        }
+    }
+}

@@ -1,6 +1,5 @@
 using Valrizo.ValrizoInstaller.ApplicationLoaders;
 using Valrizo.ValrizoInstaller.ValrizoStorage;
-using Valrizo.ValrizoInstaller.Interface;
 using Valrizo.ValrizoInstaller.Model;
 using Valrizo.ValrizoInstaller.Install;
 using System.Windows.Media;

@@ -1,4 +1,3 @@
-using Valrizo.ValrizoInstaller.Interfaces;
 using System.Collections.Generic;
 
 namespace Valrizo.ValrizoInstaller

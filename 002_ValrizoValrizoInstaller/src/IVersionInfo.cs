@@ -1,5 +1,3 @@
-using Valrizo.ValrizoInstaller.Interfaces;
-
 namespace Valrizo.ValrizoInstaller
 {
     public interface IVersionInfo

@@ -69,6 +69,23 @@ namespace Valrizo.ValrizoInstaller.UsageAnalytics
             _ga4EventsLogger?.Send();
         }
 
+        /// <summary>
+        /// The region goes with every event sent after this call.
+        /// </summary>
+        public void SetRegion(string region)
+        {
+            _ga4EventsLogger.Region = region;
+        }
+
+        /// <summary>
+        /// Sends what is still queued, so that the installation report that follows goes as a batch
+        /// of its own.
+        /// </summary>
+        public void AdjustGAForInstallationReport()
+        {
+            SendData();
+        }
+
 
         // 
         // Private helper functions

@@ -53,8 +53,8 @@ namespace Valrizo.ValrizoInstaller.ValrizoStorage
                 var valrizoAppVersions = new List<IValrizoAppVersion>();
                 foreach (var productVersion in productVersions)
                 {
-                    // Undefined versions are skipped even when Undefined is the requested state.
-                    if (productVersion.LifecycleState == LifecycleState.Undefined)
+                    // Unknown versions are skipped even when Unknown is the requested state.
+                    if (productVersion.LifecycleState == LifecycleState.Unknown)
                         continue;
                     if (productVersion.LifecycleState != lifecycleState)
                         continue;

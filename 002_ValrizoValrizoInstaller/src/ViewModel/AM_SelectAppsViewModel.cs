@@ -7,7 +7,6 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Text;
 using System.Windows;
-using Valrizo.ValrizoInstaller.Model.OGS;
 using Valrizo.ValrizoInstaller.Properties;
 
 namespace Valrizo.ValrizoInstaller.ViewModel
@@ -114,7 +113,7 @@ namespace Valrizo.ValrizoInstaller.ViewModel
                 }
 
                 // Reads the model list, not the wrappers, so any app whose modification is not
-                // Nothing counts.
+                // KeepUnchanged counts.
                 if (!AtLeastOneActionToBeCarriedOut())
                 {
                     MessageBox.Show(Resources.Msg_NoActionsInOrderToProceedDetected,
@@ -173,7 +172,7 @@ namespace Valrizo.ValrizoInstaller.ViewModel
 
         private bool AtLeastOneActionToBeCarriedOut()
         {
-            return recommendedValrizoApps.Any(x => x.RequestedModification != ValrizoAppModificationType.Nothing);
+            return recommendedValrizoApps.Any(x => x.RequestedModification != ValrizoAppModification.KeepUnchanged);
         }
 
         public event EventHandler<EventArgs> ItemSelected;

@@ -29,7 +29,9 @@ namespace Valrizo.ValrizoInstaller.ViewModel
         {
             try
             {
-                System.Diagnostics.Process.Start(string.IsNullOrWhiteSpace(url) ? ValrizoApp.ProductPageUrl : url);
+                // Shell execute opens the page in the default browser; .NET starts no browser without it.
+                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(
+                    string.IsNullOrWhiteSpace(url) ? ValrizoApp.ProductPageUrl : url) { UseShellExecute = true });
             }
             catch (Exception) { }
         }

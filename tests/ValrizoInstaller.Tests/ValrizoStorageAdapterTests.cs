@@ -64,8 +64,9 @@ namespace Valrizo.ValrizoInstaller.Tests
         [Fact]
         public async Task DownloadFile_SavesTheFileAndReusesIt()
         {
-            string url = $"{baseAddress}/files/valrizo-package.msi";
-            string expected = Path.Combine(Path.GetTempPath(), "Valrizo", "ValrizoInstaller", "Packages", "valrizo-package.msi");
+            var versions = await adapter.GetProductVersions("valrizo-sheets", "en");
+            string url = versions.Single(x => x.VersionId == "1.10.0").DownloadUrl;
+            string expected = Path.Combine(Path.GetTempPath(), "Valrizo", "ValrizoInstaller", "Packages", "valrizo-sheets-1.10.0.msi");
             if (File.Exists(expected))
                 File.Delete(expected);
 
@@ -74,7 +75,7 @@ namespace Valrizo.ValrizoInstaller.Tests
             string again = await adapter.DownloadFile(url);
 
             Assert.Equal(expected, path);
-            Assert.Equal(File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "files", "valrizo-package.msi")), File.ReadAllBytes(path));
+            Assert.Equal(File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "files", "valrizo-sheets-1.10.0.msi")), File.ReadAllBytes(path));
             Assert.Equal(path, again);
         }
 

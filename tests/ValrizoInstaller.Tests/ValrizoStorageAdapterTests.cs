@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net.Http;
 using System.Threading.Tasks;
 using Valrizo.ValrizoInstaller.ValrizoStorage;
 using Valrizo.ValrizoStorage;
@@ -77,6 +78,18 @@ namespace Valrizo.ValrizoInstaller.Tests
             Assert.Equal(expected, path);
             Assert.Equal(File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "files", "valrizo-sheets-1.10.0.msi")), File.ReadAllBytes(path));
             Assert.Equal(path, again);
+        }
+
+        [Fact]
+        public async Task DownloadFile_OfAFileThatIsNotServed_ThrowsAndKeepsNoFile()
+        {
+            string path = Path.Combine(Path.GetTempPath(), "Valrizo", "ValrizoInstaller", "Packages", "not-served.msi");
+            if (File.Exists(path))
+                File.Delete(path);
+
+            await Assert.ThrowsAsync<HttpRequestException>(() => adapter.DownloadFile($"{baseAddress}/files/not-served.msi"));
+
+            Assert.False(File.Exists(path));
         }
 
         [Fact]

@@ -252,9 +252,10 @@ namespace Valrizo.ValrizoInstaller.Install
                 };
 
                 var processResult = await ProcessEx.RunAsync(processStartInfo);
-                // Only exit code 0 counts as success. The failure text is the code's description
-                // followed by whatever msiexec wrote to standard output.
-                if (processResult.ExitCode != 0)
+                // Exit codes 0, 1641 (restart started) and 3010 (restart needed) count as success.
+                // The failure text is the code's description followed by whatever msiexec wrote to
+                // standard output.
+                if (processResult.ExitCode != 0 && processResult.ExitCode != 1641 && processResult.ExitCode != 3010)
                 {
                     result.FailedMessage.AppendLine(ExitCodeToString(processResult.ExitCode));
                     result.FailedMessage.AppendLine(string.Join("\r\n", processResult.StandardOutput));
@@ -324,7 +325,7 @@ namespace Valrizo.ValrizoInstaller.Install
             // is not raised.
             var processResult = await ProcessEx.RunAsync(processStartInfo);
 
-            if (processResult.ExitCode != 0)
+            if (processResult.ExitCode != 0 && processResult.ExitCode != 1641 && processResult.ExitCode != 3010)
             {
                 result.FailedMessage.AppendLine(ExitCodeToString(processResult.ExitCode));
                 result.FailedMessage.AppendLine(string.Join("\r\n", processResult.StandardOutput));

@@ -21,11 +21,11 @@ namespace Valrizo.ValrizoInstaller.ValrizoStorage
 
         public async Task<IEnumerable<IProductInfo>> GetValrizoProducts(string language)
         {
-            HttpClient client = new HttpClient();
+            using HttpClient client = new HttpClient();
             HttpRequestMessage request = new HttpRequestMessage(
                 HttpMethod.Get, $"{BaseAddress}/{Endpoint.GetAllProducts}/" +
                                  $"?lang={Uri.EscapeDataString(language)}");
-            HttpResponseMessage response = await client.SendAsync(request);
+            using HttpResponseMessage response = await client.SendAsync(request);
 
             try
             {
@@ -44,12 +44,12 @@ namespace Valrizo.ValrizoInstaller.ValrizoStorage
 
         public async Task<IEnumerable<IVersionInfo>> GetProductVersions(string productId, string language)
         {
-            HttpClient client = new HttpClient();
+            using HttpClient client = new HttpClient();
             HttpRequestMessage request = new HttpRequestMessage(
                 HttpMethod.Get, $"{BaseAddress}/{Endpoint.GetAllVersions}/" +
                                  $"?lang={Uri.EscapeDataString(language)}" +
                                  $"&id={Uri.EscapeDataString(productId)}");
-            HttpResponseMessage response = await client.SendAsync(request);
+            using HttpResponseMessage response = await client.SendAsync(request);
 
             try
             {
@@ -68,12 +68,12 @@ namespace Valrizo.ValrizoInstaller.ValrizoStorage
 
         public async Task<IEnumerable<IDependencyInfo>> GetProductDependencies(string productId, string language)
         {
-            HttpClient client = new HttpClient();
+            using HttpClient client = new HttpClient();
             HttpRequestMessage request = new HttpRequestMessage(
                 HttpMethod.Get, $"{BaseAddress}/{Endpoint.GetAllDependencies}/" +
                                  $"?lang={Uri.EscapeDataString(language)}" +
                                  $"&id={Uri.EscapeDataString(productId)}");
-            HttpResponseMessage response = await client.SendAsync(request);
+            using HttpResponseMessage response = await client.SendAsync(request);
 
             try
             {
@@ -92,12 +92,12 @@ namespace Valrizo.ValrizoInstaller.ValrizoStorage
 
         public async Task<IEnumerable<IVersionGroupInfo>> GetVersionGroups(string productId, string language)
         {
-            HttpClient client = new HttpClient();
+            using HttpClient client = new HttpClient();
             HttpRequestMessage request = new HttpRequestMessage(
                 HttpMethod.Get, $"{BaseAddress}/{Endpoint.GetAllVersionGroups}/" +
                                  $"?lang={Uri.EscapeDataString(language)}" +
                                  $"&id={Uri.EscapeDataString(productId)}");
-            HttpResponseMessage response = await client.SendAsync(request);
+            using HttpResponseMessage response = await client.SendAsync(request);
 
             try
             {
@@ -126,12 +126,23 @@ namespace Valrizo.ValrizoInstaller.ValrizoStorage
             string fullFileName = Path.Combine(packagesDir, fileName);
             if (File.Exists(fullFileName)) return fullFileName;
 
-            HttpClient client = new HttpClient();
-            HttpResponseMessage response = await client.GetAsync(uri);
+            using HttpClient client = new HttpClient();
+            using HttpResponseMessage response = await client.GetAsync(uri);
+            response.EnsureSuccessStatusCode();
 
-            using (FileStream fs = new FileStream(fullFileName, FileMode.Create))
+            try
             {
-                await response.Content.CopyToAsync(fs);
+                using (FileStream fs = new FileStream(fullFileName, FileMode.Create))
+                {
+                    await response.Content.CopyToAsync(fs);
+                }
+            }
+            catch
+            {
+                // A download broken off midway leaves no part file that the check above would
+                // return on the next call.
+                File.Delete(fullFileName);
+                throw;
             }
 
             return fullFileName;

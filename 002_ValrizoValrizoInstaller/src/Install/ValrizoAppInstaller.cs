@@ -208,8 +208,9 @@ namespace Valrizo.ValrizoInstaller.Install
 
         /// <summary>
         /// Throws for a null app, an empty MSI path or a file that does not exist, all before any
-        /// process starts. A nonzero exit code does not throw; it gives a failed result holding the
-        /// readable code text followed by the captured output.
+        /// process starts. An exit code other than 0, 1641 (restart started) or 3010 (restart needed)
+        /// does not throw; it gives a failed result holding the readable code text followed
+        /// by the captured output.
         /// </summary>
         public async Task<InstallResult> InstallApp(IAppToInstall app)
         {
@@ -238,7 +239,7 @@ namespace Valrizo.ValrizoInstaller.Install
                         StandardErrorEncoding = Encoding.Unicode
                     });
                 
-                if (runAsync.ExitCode != 0)
+                if (runAsync.ExitCode != 0 && runAsync.ExitCode != 1641 && runAsync.ExitCode != 3010)
                 {
                     result.FailedMessage.AppendLine(ExitCodeToString(runAsync.ExitCode));
                     // Standard output arrives as separate lines and is joined back with CRLF.
@@ -292,7 +293,7 @@ namespace Valrizo.ValrizoInstaller.Install
                     StandardOutputEncoding = Encoding.Unicode,
                     StandardErrorEncoding = Encoding.Unicode
                 });
-            if (runAsync.ExitCode != 0)
+            if (runAsync.ExitCode != 0 && runAsync.ExitCode != 1641 && runAsync.ExitCode != 3010)
             {
                 result.FailedMessage.AppendLine(ExitCodeToString(runAsync.ExitCode));
                 result.FailedMessage.AppendLine(string.Join("\r\n", runAsync.StandardOutput));

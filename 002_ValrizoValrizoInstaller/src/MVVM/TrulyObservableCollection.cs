@@ -56,6 +56,18 @@ namespace Valrizo.ValrizoInstaller.MVVM
             }
         }
 
+        /// <summary>
+        /// Clear raises a Reset that lists no old items, so the handlers are taken off here.
+        /// </summary>
+        protected override void ClearItems()
+        {
+            foreach (var item in this)
+            {
+                item.PropertyChanged -= ItemPropertyChanged;
+            }
+            base.ClearItems();
+        }
+
         #endregion
         private void ItemPropertyChanged(object sender, PropertyChangedEventArgs e)
         {

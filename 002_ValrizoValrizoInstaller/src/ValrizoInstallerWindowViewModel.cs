@@ -226,11 +226,24 @@ namespace Valrizo.ValrizoInstaller
                     // and install.
                     PreventFromClosing = true;
                     CurrentView = installationViewModel;
-                    await DownloadInstallationPackages(AppsToInstall);
-                    // InstallAll works on this list, so it must be assigned after the downloads
-                    // have set MsiFullFileName.
-                    valrizoAppInstaller.AppsToInstall = AppsToInstall;
-                    await valrizoAppInstaller.InstallAll();
+                    try
+                    {
+                        await DownloadInstallationPackages(AppsToInstall);
+                        // InstallAll works on this list, so it must be assigned after the downloads
+                        // have set MsiFullFileName.
+                        valrizoAppInstaller.AppsToInstall = AppsToInstall;
+                        await valrizoAppInstaller.InstallAll();
+                    }
+                    catch (Exception ex)
+                    {
+                        // A failed download stops the run before anything is removed or installed;
+                        // the app it stopped at shows the error, and the result below is shown.
+                        foreach (var appToInstall in AppsToInstall.Where(x => x.InstallationProgress == InstallationProgress.Downloading))
+                        {
+                            appToInstall.InstallationProgress = InstallationProgress.Failed;
+                            appToInstall.InstallationFailedMessage = ex.Message;
+                        }
+                    }
                     // Runs before the per-app events are queued and sent.
                     App.AdjustGAForInstallationReport();
                     ReportInstallationResultsToGA();

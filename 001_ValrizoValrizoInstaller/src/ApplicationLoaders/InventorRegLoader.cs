@@ -16,7 +16,7 @@ namespace Valrizo.ValrizoInstaller.ApplicationLoaders
         {
             InstallerFactory instance = InstallerFactory.Instance;
             List<IAutodeskApp> allFounded = new List<IAutodeskApp>();
-            RegistryKey findLocation = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Autodesk\Inventor", false);
+            using RegistryKey findLocation = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Autodesk\Inventor", false);
             if (findLocation == null) return allFounded;
             string[] subKeyNames = findLocation.GetSubKeyNames();
             if (subKeyNames != null)
@@ -49,7 +49,7 @@ namespace Valrizo.ValrizoInstaller.ApplicationLoaders
 
         private static int GetAppVersion(RegistryKey registryKey, string text)
         {
-            RegistryKey key = registryKey.OpenSubKey(text);
+            using RegistryKey key = registryKey.OpenSubKey(text);
             if (registryKey == null) return 0;
             object singleValue = key.GetValue("ProductVersion");
             if (singleValue == null) return 0;
@@ -58,7 +58,7 @@ namespace Valrizo.ValrizoInstaller.ApplicationLoaders
 
         private static string GetAppLocation(RegistryKey registryKey, string text)
         {
-            RegistryKey key = registryKey.OpenSubKey(text);
+            using RegistryKey key = registryKey.OpenSubKey(text);
             if (registryKey == null) return null;
             object singleValue = key.GetValue("InventorLocation");
             if (singleValue == null) return null;

@@ -16,7 +16,7 @@ namespace Valrizo.ValrizoInstaller.ApplicationLoaders
         {
             InstallerFactory instance = InstallerFactory.Instance;
             List<IAutodeskApp> allFounded = new List<IAutodeskApp>();
-            RegistryKey findLocation = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Autodesk\Revit", false);
+            using RegistryKey findLocation = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Autodesk\Revit", false);
             if (findLocation == null) return allFounded;
             string[] versionsFounded = findLocation.GetSubKeyNames();
             if (versionsFounded != null)
@@ -25,7 +25,7 @@ namespace Valrizo.ValrizoInstaller.ApplicationLoaders
                 {
                     if (!baseVersionText.StartsWith("20")) continue;
 
-                    RegistryKey productCode = Registry.LocalMachine.OpenSubKey($@"SOFTWARE\Autodesk\Revit\{baseVersionText}\REVIT-05:0405", false);
+                    using RegistryKey productCode = Registry.LocalMachine.OpenSubKey($@"SOFTWARE\Autodesk\Revit\{baseVersionText}\REVIT-05:0405", false);
                     if (productCode==null) continue;
 
                     string appLocation = GetAppLocation(productCode);

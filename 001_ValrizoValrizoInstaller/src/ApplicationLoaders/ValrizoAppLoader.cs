@@ -59,9 +59,9 @@ namespace Valrizo.ValrizoInstaller.ApplicationLoaders
 
             string registryUninstallPath = $@"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\{keyGuid}";
 
-            RegistryKey registryKeyLocalMachine =
+            using RegistryKey registryKeyLocalMachine =
                 RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32);
-            RegistryKey registryKeyLocalMachine64 =
+            using RegistryKey registryKeyLocalMachine64 =
                 RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64);
 
             RegistryKey productKeySubKey = registryKeyLocalMachine64.OpenSubKey(registryUninstallPath);
@@ -74,6 +74,7 @@ namespace Valrizo.ValrizoInstaller.ApplicationLoaders
 
             version = productKeySubKey.GetValue("DisplayVersion").ToString();
             uninstallString = productKeySubKey.GetValue("UninstallString").ToString();
+            productKeySubKey.Dispose();
             return true;
         }
     }

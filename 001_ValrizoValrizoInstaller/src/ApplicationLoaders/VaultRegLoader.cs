@@ -15,7 +15,7 @@ namespace Valrizo.ValrizoInstaller.ApplicationLoaders
         {
             InstallerFactory instance = InstallerFactory.Instance;
             List<IAutodeskApp> allFounded = new List<IAutodeskApp>();
-            RegistryKey findLocation = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Autodesk\Vault Professional", false);
+            using RegistryKey findLocation = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Autodesk\Vault Professional", false);
             if (findLocation == null) return allFounded;
             string[] versionsFounded = findLocation.GetSubKeyNames();
             if (versionsFounded != null)
@@ -23,7 +23,7 @@ namespace Valrizo.ValrizoInstaller.ApplicationLoaders
                 foreach (string baseVersionText0 in versionsFounded)
                 {
                     string baseVersionText = baseVersionText0.Split('.')[0];
-                    RegistryKey productCode = Registry.LocalMachine.OpenSubKey($@"SOFTWARE\Autodesk\Vault Professional\{baseVersionText}.0\VPRO-{baseVersionText}40:409", false);
+                    using RegistryKey productCode = Registry.LocalMachine.OpenSubKey($@"SOFTWARE\Autodesk\Vault Professional\{baseVersionText}.0\VPRO-{baseVersionText}40:409", false);
                     if (productCode == null) continue;
 
                     string appLocation = GetAppLocation(productCode);

@@ -107,6 +107,7 @@ namespace Valrizo.ValrizoInstaller.UsageAnalytics
             }
 
             object guidObject = currentUserKey.GetValue("Ga4UserId");
+            currentUserKey.Dispose();
             return guidObject.ToString();
         }
     }

@@ -32,8 +32,10 @@ namespace Valrizo.ValrizoInstaller.ViewModel
         case nameof(AppToInstallInstallationViewModel.InstallationProgress):
           // These values are derived from the progress stage and raise no change event of their
           // own.
+          this.OnPropertyChanged(nameof(AppToInstallInstallationViewModel.InstallationProgress));
           this.OnPropertyChanged(nameof(AppToInstallInstallationViewModel.InstallationProgressPercentage));
           this.OnPropertyChanged(nameof(AppToInstallInstallationViewModel.ErrorMessageVisibility));
+          this.OnPropertyChanged(nameof(AppToInstallInstallationViewModel.ErrorIconVisibility));
           this.OnPropertyChanged(nameof(AppToInstallInstallationViewModel.PercentageVisibility));
           break;
 

@@ -40,13 +40,16 @@ namespace Valrizo.ValrizoInstaller.ViewModel
         private void AppsToInstall_CollectionChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
         {
             Navigate.RaiseCanExecuteChanged();
-            selectedApp = AppsToInstall.FirstOrDefault();
+            selectedApp = AppsToInstall.FirstOrDefault(x => x.AcceptedEulaRequired);
             // Clears and refills the same instance so bindings stay attached.
             AppsToEulaConfirmation.Clear();
             foreach (var item in AppsToInstall.Where(x => x.AcceptedEulaRequired))
             {
                 AppsToEulaConfirmation.Add(item);                
             }
+            // Raised after the rebuild, so the view finds the selected app in the list.
+            OnPropertyChanged(nameof(SelectedApp));
+            OnPropertyChanged(nameof(SelectedAppNotNull));
         }
 
         public EulaViewModel(ObservableCollection<IAppToInstall> appsToInstall)

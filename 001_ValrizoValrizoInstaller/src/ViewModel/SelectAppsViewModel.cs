@@ -288,6 +288,13 @@ namespace Valrizo.ValrizoInstaller.ViewModel
                         case ValrizoAppsFilterEnum.Browse:
                             recommendedValrizoApps.Add(valrizoApp);
                             break;
+                        case ValrizoAppsFilterEnum.Recommended:
+                            if (valrizoApp.HasEffect && valrizoApp.ValrizoAppVersions.Any(x => x.HasEffect))
+                            {
+                                recommendedValrizoApps.Add(valrizoApp);
+                            }
+
+                            break;
                         case ValrizoAppsFilterEnum.Installed:
                             if (valrizoApp.Installed)
                             {

@@ -197,8 +197,8 @@ namespace Valrizo.ValrizoInstaller.ViewModel
     public string WarningMessage => RequestedVersion?.WarningMessage ?? "";
 
     /// <summary>
-    /// Writes the backing fields directly so the model is not called back, and raises no
-    /// notifications.
+    /// Writes the backing fields directly so the model is not called back, then raises their
+    /// changes.
     /// </summary>
     private void ValrizoApp_PropertyChanged(object sender, PropertyChangedEventArgs e)
     {
@@ -210,6 +210,12 @@ namespace Valrizo.ValrizoInstaller.ViewModel
           comboBoxVisibility = requested.GetValueOrDefault() ? Visibility.Visible : Visibility.Hidden;
           if (selectedInstallTask == null)
             selectedInstallTask = InstallTaskComboItems.FirstOrDefault();
+          OnPropertyChanged(nameof(Requested));
+          OnPropertyChanged(nameof(SelectedInstallTask));
+          OnPropertyChanged(nameof(TextBlockItem));
+          OnPropertyChanged(nameof(TextBlockVisibility));
+          OnPropertyChanged(nameof(ComboBoxVisibility));
+          OnPropertyChanged(nameof(TextBlockForeground));
         }
       }
     }

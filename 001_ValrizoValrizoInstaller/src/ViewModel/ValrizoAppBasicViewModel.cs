@@ -50,6 +50,7 @@ namespace Valrizo.ValrizoInstaller.ViewModel
 
                 requested = value;
                 OnPropertyChanged(nameof(Requested));
+                OnPropertyChanged(nameof(TextBlockForeground));
             }
         }
 
@@ -123,7 +124,7 @@ namespace Valrizo.ValrizoInstaller.ViewModel
 
         /// <summary>
         /// Writes the field rather than the property, so the setter does not call back into the
-        /// add-in. Only the task text is re-announced.
+        /// add-in, then re-announces what depends on it.
         /// </summary>
         private void ValrizoApp_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
@@ -133,6 +134,8 @@ namespace Valrizo.ValrizoInstaller.ViewModel
                 {
                     requested = app.RequestedModification != ValrizoAppModification.KeepUnchanged;
                     OnPropertyChanged(nameof(TextBlockInstallTask));
+                    OnPropertyChanged(nameof(Requested));
+                    OnPropertyChanged(nameof(TextBlockForeground));
                 }
             }
         }

@@ -257,7 +257,12 @@ namespace Valrizo.ValrizoInstaller.Model
         public bool Installed
         {
             get { return installed; }
-            set { this.SetField(ref installed, value); }
+            set
+            {
+                // RequestedModification depends on the installed state, so it is raised as well.
+                if (this.SetField(ref installed, value))
+                    this.OnPropertyChanged(nameof(RequestedModification));
+            }
         }
 
         public string InstalledVersion
@@ -268,7 +273,8 @@ namespace Valrizo.ValrizoInstaller.Model
             }
             set
             {
-                this.SetField(ref this.installedVersion, value);
+                if (this.SetField(ref this.installedVersion, value))
+                    this.OnPropertyChanged(nameof(RequestedModification));
             }
         }
 

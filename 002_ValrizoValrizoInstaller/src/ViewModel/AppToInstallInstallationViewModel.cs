@@ -39,6 +39,7 @@ namespace Valrizo.ValrizoInstaller.ViewModel
                 // These properties are all derived from the progress, so each must be raised again
                 // here or bound views keep showing the old stage.
                 case "InstallationProgress":
+                    OnPropertyChanged(nameof(InstallationProgress));
                     OnPropertyChanged(nameof(InstallationProgressPercentage));
                     OnPropertyChanged(nameof(ErrorMessageVisibility));
                     OnPropertyChanged(nameof(ErrorIconVisibility));

@@ -33,8 +33,8 @@ namespace Valrizo.ValrizoInstaller.ViewModel
     }
 
     /// <summary>
-    /// Sets the backing field directly, so no PropertyChanged is raised for SelectedApp. When no
-    /// app requires a licence, the previous selection stays.
+    /// Sets the backing field directly and raises SelectedApp once the list is rebuilt, so the view
+    /// finds the app in it. When no app requires a licence, the previous selection stays.
     /// </summary>
     private void AppsToInstall_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
     {
@@ -47,6 +47,8 @@ namespace Valrizo.ValrizoInstaller.ViewModel
       AppsToEulaConfirmation.Clear();
         foreach (var item in AppsToInstall.Where(x => x.AcceptedEulaRequired))
             AppsToEulaConfirmation.Add(item);
+      OnPropertyChanged(nameof(SelectedApp));
+      OnPropertyChanged(nameof(SelectedAppNotNull));
     }
 
     /// <summary>

@@ -222,13 +222,18 @@ namespace Valrizo.ValrizoInstaller.ViewModel
                             valrizoApp.AvailableValrizoAppVersions = valrizoApp.ValrizoAppVersions;
                             if (valrizoApp.AvailableValrizoAppVersions.Any())
                             {
-                                // Only Browse, Installed and Update are handled. Any other value,
-                                // Recommended included, throws ArgumentOutOfRangeException as soon
-                                // as a requested platform has an app with versions.
+                                // A value outside the enum throws ArgumentOutOfRangeException as
+                                // soon as a requested platform has an app with versions.
                                 switch (valrizoAppsFilter)
                                 {
                                     case ValrizoAppsFilterEnum.Browse:
                                         recommendedValrizoApps.Add(valrizoApp);
+                                        break;
+                                    case ValrizoAppsFilterEnum.Recommended:
+                                        if (valrizoApp.HasEffect && valrizoApp.ValrizoAppVersions.Any(x => x.HasEffect))
+                                        {
+                                            recommendedValrizoApps.Add(valrizoApp);
+                                        }
                                         break;
                                     case ValrizoAppsFilterEnum.Installed:
                                         if (valrizoApp.Installed)

@@ -188,8 +188,9 @@ namespace Valrizo.ValrizoInstaller.ViewModel
 
         }
         /// <summary>
-        /// Writes the backing fields rather than the properties. This way a change coming from the
-        /// app does not run SetToModification or SetToKeepUnchanged and push back into the app.
+        /// Writes the backing fields rather than the properties, then raises their changes. This way
+        /// a change coming from the app does not run SetToModification or SetToKeepUnchanged and
+        /// push back into the app.
         /// </summary>
         private void ValrizoApp_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
@@ -207,6 +208,11 @@ namespace Valrizo.ValrizoInstaller.ViewModel
                         selectedInstallTask = InstallTaskComboItems.FirstOrDefault();
                         OnPropertyChanged("SelectedInstallTask");
                     }
+                    OnPropertyChanged("Requested");
+                    OnPropertyChanged("TextBlockItem");
+                    OnPropertyChanged("TextBlockVisibility");
+                    OnPropertyChanged("ComboBoxVisibility");
+                    OnPropertyChanged("TextBlockForeground");
                 }
             }
         }

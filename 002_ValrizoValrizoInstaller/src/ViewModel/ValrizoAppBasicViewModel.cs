@@ -45,6 +45,7 @@ namespace Valrizo.ValrizoInstaller.ViewModel
                 // the change handler stored.
                 requested = value;
                 OnPropertyChanged("Requested");
+                OnPropertyChanged("TextBlockForeground");
             }
         }
 
@@ -110,8 +111,8 @@ namespace Valrizo.ValrizoInstaller.ViewModel
 
         private void ValrizoApp_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            // Keeps requested in step when the modification is changed elsewhere. Only the task
-            // text is re-announced.
+            // Keeps requested in step when the modification is changed elsewhere, and
+            // re-announces what depends on it.
             if (e.PropertyName == "RequestedModification")
             {
                 var valrizoApp = sender as IValrizoApp;
@@ -119,6 +120,8 @@ namespace Valrizo.ValrizoInstaller.ViewModel
                 {   
                     requested = (valrizoApp.RequestedModification != ValrizoAppModification.KeepUnchanged); 
                     OnPropertyChanged("TextBlockInstallTask");
+                    OnPropertyChanged("Requested");
+                    OnPropertyChanged("TextBlockForeground");
                 }
             }
         }

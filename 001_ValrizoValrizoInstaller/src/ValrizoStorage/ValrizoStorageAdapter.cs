@@ -130,19 +130,9 @@ namespace Valrizo.ValrizoInstaller.ValrizoStorage
             using HttpResponseMessage response = await client.GetAsync(uri);
             response.EnsureSuccessStatusCode();
 
-            try
+            using (FileStream fs = new FileStream(fullFileName, FileMode.Create))
             {
-                using (FileStream fs = new FileStream(fullFileName, FileMode.Create))
-                {
-                    await response.Content.CopyToAsync(fs);
-                }
-            }
-            catch
-            {
-                // A download broken off midway leaves no part file that the check above would
-                // return on the next call.
-                File.Delete(fullFileName);
-                throw;
+                await response.Content.CopyToAsync(fs);
             }
 
             return fullFileName;

@@ -252,10 +252,9 @@ namespace Valrizo.ValrizoInstaller.Install
                 };
 
                 var processResult = await ProcessEx.RunAsync(processStartInfo);
-                // Exit codes 0, 1641 (restart started) and 3010 (restart needed) count as success.
-                // The failure text is the code's description followed by whatever msiexec wrote to
-                // standard output.
-                if (processResult.ExitCode != 0 && processResult.ExitCode != 1641 && processResult.ExitCode != 3010)
+                // Any other exit code fails. The failure text is the code's description followed by
+                // whatever msiexec wrote to standard output.
+                if (!IsSuccessExitCode(processResult.ExitCode))
                 {
                     result.FailedMessage.AppendLine(ExitCodeToString(processResult.ExitCode));
                     result.FailedMessage.AppendLine(string.Join("\r\n", processResult.StandardOutput));
@@ -325,7 +324,7 @@ namespace Valrizo.ValrizoInstaller.Install
             // is not raised.
             var processResult = await ProcessEx.RunAsync(processStartInfo);
 
-            if (processResult.ExitCode != 0 && processResult.ExitCode != 1641 && processResult.ExitCode != 3010)
+            if (!IsSuccessExitCode(processResult.ExitCode))
             {
                 result.FailedMessage.AppendLine(ExitCodeToString(processResult.ExitCode));
                 result.FailedMessage.AppendLine(string.Join("\r\n", processResult.StandardOutput));
@@ -355,6 +354,14 @@ namespace Valrizo.ValrizoInstaller.Install
             // Group 0 is the whole match, which here is the same text as the outer capture group.
             var result = match.Groups[0].Value;
             return result;
+        }
+
+        /// <summary>
+        /// 0 is plain success; 1641 (restart started) and 3010 (restart needed) are success too.
+        /// </summary>
+        private static bool IsSuccessExitCode(int exitCode)
+        {
+            return exitCode == 0 || exitCode == 1641 || exitCode == 3010;
         }
 
         /// <summary>

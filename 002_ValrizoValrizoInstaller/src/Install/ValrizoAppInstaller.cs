@@ -239,7 +239,7 @@ namespace Valrizo.ValrizoInstaller.Install
                         StandardErrorEncoding = Encoding.Unicode
                     });
                 
-                if (runAsync.ExitCode != 0 && runAsync.ExitCode != 1641 && runAsync.ExitCode != 3010)
+                if (!IsSuccessExitCode(runAsync.ExitCode))
                 {
                     result.FailedMessage.AppendLine(ExitCodeToString(runAsync.ExitCode));
                     // Standard output arrives as separate lines and is joined back with CRLF.
@@ -293,7 +293,7 @@ namespace Valrizo.ValrizoInstaller.Install
                     StandardOutputEncoding = Encoding.Unicode,
                     StandardErrorEncoding = Encoding.Unicode
                 });
-            if (runAsync.ExitCode != 0 && runAsync.ExitCode != 1641 && runAsync.ExitCode != 3010)
+            if (!IsSuccessExitCode(runAsync.ExitCode))
             {
                 result.FailedMessage.AppendLine(ExitCodeToString(runAsync.ExitCode));
                 result.FailedMessage.AppendLine(string.Join("\r\n", runAsync.StandardOutput));
@@ -319,6 +319,14 @@ namespace Valrizo.ValrizoInstaller.Install
                 throw new ArgumentException("Unsupported uninstall argument", "UninstallString");
             }
             return match.Groups[0].Value;
+        }
+
+        /// <summary>
+        /// 0 is plain success; 1641 (restart started) and 3010 (restart needed) are success too.
+        /// </summary>
+        private static bool IsSuccessExitCode(int exitCode)
+        {
+            return exitCode == 0 || exitCode == 1641 || exitCode == 3010;
         }
 
         /// <summary>

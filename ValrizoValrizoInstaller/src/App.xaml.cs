@@ -46,42 +46,40 @@ namespace Valrizo.ValrizoInstaller
             ga4Setup.SendEventToGa("ChosenModeForInstallation_" + chosenMode, 1);
         }
 
-        public
-        static
-        void
-        Installation(string UsedMode, string app, string version, int operationType, int result)
+        public static void Installation(string UsedMode, string app, string version, InstallTaskEnum operationType, InstallationProgress result)
         {
-            // Operation types 1 to 3 are sent as themselves when the result is 5 and negated when
-            // it is 6, so type 2 with result 6 sends -2. Any other type or result sends nothing.
-            if (operationType == 1)
+            // The task's value (UnInstall 1, Install 2, both 3) is sent as itself when the result is
+            // Successful and negated when it is Failed, so Install with Failed sends -2. Any other
+            // task or result sends nothing.
+            if (operationType == InstallTaskEnum.UnInstall)
             {
-                if (result == 5)
+                if (result == InstallationProgress.Successful)
                 {
                     ga4Setup.SendInstallationEventToGA("Installation_" + UsedMode, app, version, 1);
                 }
-                else if (result == 6)
+                else if (result == InstallationProgress.Failed)
                 {
                     ga4Setup.SendInstallationEventToGA("Installation_" + UsedMode, app, version, -1);
                 }
             }
-            else if (operationType == 2)
+            else if (operationType == InstallTaskEnum.Install)
             {
-                if (result == 5)
+                if (result == InstallationProgress.Successful)
                 {
                     ga4Setup.SendInstallationEventToGA("Installation_" + UsedMode, app, version, 2);
                 }
-                else if (result == 6)
+                else if (result == InstallationProgress.Failed)
                 {
                     ga4Setup.SendInstallationEventToGA("Installation_" + UsedMode, app, version, -2);
                 }
             }
-            else if (operationType == 3)
+            else if (operationType == (InstallTaskEnum.UnInstall | InstallTaskEnum.Install))
             {
-                if (result == 5)
+                if (result == InstallationProgress.Successful)
                 {
                     ga4Setup.SendInstallationEventToGA("Installation_" + UsedMode, app, version, 3);
                 }
-                else if (result == 6)
+                else if (result == InstallationProgress.Failed)
                 {
                     ga4Setup.SendInstallationEventToGA("Installation_" + UsedMode, app, version, -3);
                 }

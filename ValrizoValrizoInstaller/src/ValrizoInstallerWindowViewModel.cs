@@ -259,13 +259,12 @@ namespace Valrizo.ValrizoInstaller
         {
             foreach (var appToInstall in AppsToInstall)
             {
-                // The task and progress enums are reported as their integer values.
                 App.Installation(
                     UsedMode,
                     appToInstall.DisplayName,
                     appToInstall.VersionToInstall,
-                    (int)appToInstall.InstallTask,
-                    (int)appToInstall.InstallationProgress);
+                    appToInstall.InstallTask,
+                    appToInstall.InstallationProgress);
             }
             Ga4Setup.SendData();
         }
@@ -495,7 +494,7 @@ namespace Valrizo.ValrizoInstaller
             //1. Pick current Language
             CultureInfo ciCurrent = Thread.CurrentThread.CurrentUICulture;
             //2. Check if the Language is available: When yes, mark the language.
-            foreach (Model.LanguageModel availableLanguage in allLanguagesModel.AvailableLanguages)
+            foreach (LanguageModel availableLanguage in allLanguagesModel.AvailableLanguages)
             {
                 // Case-insensitive match on the two-letter ISO code, e.g. "de" from de-AT.
                 if (availableLanguage.ID.ToLower() == ciCurrent.TwoLetterISOLanguageName.ToLower())
@@ -519,7 +518,7 @@ namespace Valrizo.ValrizoInstaller
             string RegionAbr = RegionInfo.CurrentRegion.ThreeLetterISORegionName;
 
             //2. Check if the Region is available: When yes, mark the region.
-            foreach (Model.LanguageModel availableRegion in allRegionsModel.AvailableRegions)
+            foreach (LanguageModel availableRegion in allRegionsModel.AvailableRegions)
             {
                 // Case-insensitive match on the three-letter ISO code, e.g. "AUT" matches "aut".
                 if (availableRegion.ID.ToLower() == RegionAbr.ToLower())

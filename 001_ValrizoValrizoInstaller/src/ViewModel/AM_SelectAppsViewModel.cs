@@ -17,14 +17,14 @@ namespace Valrizo.ValrizoInstaller.ViewModel
     internal class AM_SelectAppsViewModel : INotifyPropertyChanged, IValrizoAppLooker
     {
         private readonly INavigator navigator;
-        private readonly ObservableCollection<IValrizoApp> recommendedValrizoApps;
+        private readonly ObservableCollection<IValrizoApp> allValrizoApps;
         private ValrizoAppAdvancedViewModel selectedValrizoApp;
 
-        public AM_SelectAppsViewModel(INavigator navigator, ObservableCollection<IValrizoApp> recommendedValrizoApps)
+        public AM_SelectAppsViewModel(INavigator navigator, ObservableCollection<IValrizoApp> allValrizoApps)
         {
             this.navigator = navigator;
-            this.recommendedValrizoApps = recommendedValrizoApps;
-            this.recommendedValrizoApps.CollectionChanged += RecommendedValrizoApps_CollectionChanged;
+            this.allValrizoApps = allValrizoApps;
+            this.allValrizoApps.CollectionChanged += AllValrizoApps_CollectionChanged;
             // Must exist before FillValrizoApps, which clears and fills it.
             DisplayedValrizoApps = new ObservableCollection<ValrizoAppAdvancedViewModel>();
             FillValrizoApps();
@@ -79,7 +79,7 @@ namespace Valrizo.ValrizoInstaller.ViewModel
         /// Any add, remove or reset rebuilds every view model. Selection then moves to the first
         /// item, or to null when the list is empty.
         /// </summary>
-        private void RecommendedValrizoApps_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
+        private void AllValrizoApps_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
             FillValrizoApps();
             OnPropertyChanged(nameof(DisplayedValrizoApps));
@@ -89,10 +89,10 @@ namespace Valrizo.ValrizoInstaller.ViewModel
         private void FillValrizoApps()
         {
             // Reuses the same collection instance so bindings stay attached. It holds one view
-            // model per recommended app, in the same order.
+            // model per catalogue app, in the same order.
             DisplayedValrizoApps.Clear();
 
-            foreach (var valrizoApp in recommendedValrizoApps)
+            foreach (var valrizoApp in allValrizoApps)
                 DisplayedValrizoApps.Add(new ValrizoAppAdvancedViewModel(valrizoApp, this));
         }
         

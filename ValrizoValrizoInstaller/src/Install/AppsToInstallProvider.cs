@@ -9,7 +9,7 @@ namespace Valrizo.ValrizoInstaller.Install
     /// </summary>
     internal class AppsToInstallProvider : IAppsToInstallProvider
     {
-        private readonly InstallerFactory f = InstallerFactory.Instance;
+        private readonly InstallerFactory factory = InstallerFactory.Instance;
 
         public IEnumerable<IAppToInstall> GetAppsToInstall(IEnumerable<IValrizoApp> valrizoApps)
         {
@@ -25,7 +25,7 @@ namespace Valrizo.ValrizoInstaller.Install
                 if (!installTask.HasFlag(InstallTaskEnum.Install) && !installTask.HasFlag(InstallTaskEnum.UnInstall))
                     continue;
 
-                IAppToInstall appToInstall = f.AppToInstall();
+                IAppToInstall appToInstall = factory.AppToInstall();
                 appToInstall.InstallTask = installTask;
                 appToInstall.DisplayName = valrizoApp.DisplayName;
                 appToInstall.LongName = valrizoApp.LongName;

@@ -230,7 +230,7 @@ namespace Valrizo.ValrizoInstaller.Install
             {
                 // The path is quoted so a path containing spaces stays one argument. /passive
                 // shows only a progress bar and asks no questions.
-                ProcessResults runAsync = await ProcessEx.RunAsync(
+                ProcessResults processResult = await ProcessEx.RunAsync(
                     new ProcessStartInfo
                     {
                         FileName = MsiExecExe,
@@ -239,11 +239,11 @@ namespace Valrizo.ValrizoInstaller.Install
                         StandardErrorEncoding = Encoding.Unicode
                     });
                 
-                if (!IsSuccessExitCode(runAsync.ExitCode))
+                if (!IsSuccessExitCode(processResult.ExitCode))
                 {
-                    result.FailedMessage.AppendLine(ExitCodeToString(runAsync.ExitCode));
+                    result.FailedMessage.AppendLine(ExitCodeToString(processResult.ExitCode));
                     // Standard output arrives as separate lines and is joined back with CRLF.
-                    result.FailedMessage.AppendLine(string.Join("\r\n", runAsync.StandardOutput));
+                    result.FailedMessage.AppendLine(string.Join("\r\n", processResult.StandardOutput));
                     result.Successful = false;
                 }
                 else
@@ -285,7 +285,7 @@ namespace Valrizo.ValrizoInstaller.Install
             string productId = GetProductIdFromUninstallString(uninstallString);
 
             // The extracted product code has no braces, so they are added back around it here.
-            ProcessResults runAsync = await ProcessEx.RunAsync(
+            ProcessResults processResult = await ProcessEx.RunAsync(
                 new ProcessStartInfo
                 {
                     FileName = MsiExecExe,
@@ -293,10 +293,10 @@ namespace Valrizo.ValrizoInstaller.Install
                     StandardOutputEncoding = Encoding.Unicode,
                     StandardErrorEncoding = Encoding.Unicode
                 });
-            if (!IsSuccessExitCode(runAsync.ExitCode))
+            if (!IsSuccessExitCode(processResult.ExitCode))
             {
-                result.FailedMessage.AppendLine(ExitCodeToString(runAsync.ExitCode));
-                result.FailedMessage.AppendLine(string.Join("\r\n", runAsync.StandardOutput));
+                result.FailedMessage.AppendLine(ExitCodeToString(processResult.ExitCode));
+                result.FailedMessage.AppendLine(string.Join("\r\n", processResult.StandardOutput));
                 result.Successful = false;
             }
             else

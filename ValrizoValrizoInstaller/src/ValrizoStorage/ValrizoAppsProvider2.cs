@@ -72,20 +72,20 @@ namespace Valrizo.ValrizoInstaller.ValrizoStorage
         {
             // Reused for every lookup; values are copied into an app only when that lookup reports
             // the version as installed.
-            string v, u;
+            string version, uninstallString;
             foreach (var valrizoApp in valrizoApps)
             {
                 // Versions are ordered newest first, so the newest installed version wins.
                 foreach (var valrizoAppVersion in valrizoApp.ValrizoAppVersions)
                 {
-                    var installed = this.valrizoAppLoader.IsInstalled(valrizoAppVersion.UpgradeCode, out v, out u);
+                    var installed = this.valrizoAppLoader.IsInstalled(valrizoAppVersion.UpgradeCode, out version, out uninstallString);
                     if (!installed)
                     {
                         continue;
                     }
                     valrizoApp.Installed = true;
-                    valrizoApp.InstalledVersion = v;
-                    valrizoApp.UninstallString = u;
+                    valrizoApp.InstalledVersion = version;
+                    valrizoApp.UninstallString = uninstallString;
                     // Stop at the first hit so an older installed version does not overwrite it.
                     break;
                 }
@@ -94,14 +94,14 @@ namespace Valrizo.ValrizoInstaller.ValrizoStorage
                     continue;
                 }
                 // Fallback for installs that are only found by the product's upgrade code.
-                var isInstalled = this.valrizoAppLoader.IsInstalled(valrizoApp.UpgradeCode, out v, out u);
+                var isInstalled = this.valrizoAppLoader.IsInstalled(valrizoApp.UpgradeCode, out version, out uninstallString);
                 if (!isInstalled)
                 {
                     continue;
                 }
                 valrizoApp.Installed = true;
-                valrizoApp.InstalledVersion = v;
-                valrizoApp.UninstallString = u;
+                valrizoApp.InstalledVersion = version;
+                valrizoApp.UninstallString = uninstallString;
             }
         }
 

@@ -12,22 +12,22 @@ using Valrizo.ValrizoInstaller.Properties;
 namespace Valrizo.ValrizoInstaller.ViewModel
 {
     /// <summary>
-    /// Advanced selection page. It wraps each recommended app in an advanced view-model and checks
+    /// Advanced selection page. It wraps each catalogue app in an advanced view-model and checks
     /// the selection before moving to the licence page.
     /// </summary>
     class AM_SelectAppsViewModel : INotifyPropertyChanged, IValrizoAppLooker
     {
         private readonly INavigator navigator;
-        private readonly ObservableCollection<IValrizoApp> recommendedValrizoApps;
+        private readonly ObservableCollection<IValrizoApp> allValrizoApps;
         private ValrizoAppAdvancedViewModel selectedValrizoApp;
 
-        public AM_SelectAppsViewModel(INavigator navigator, ObservableCollection<IValrizoApp> recommendedValrizoApps)
+        public AM_SelectAppsViewModel(INavigator navigator, ObservableCollection<IValrizoApp> allValrizoApps)
         {
             this.navigator = navigator;
-            this.recommendedValrizoApps = recommendedValrizoApps;
-            // Subscribed before the list is built, so every later change to the recommended apps
+            this.allValrizoApps = allValrizoApps;
+            // Subscribed before the list is built, so every later change to the catalogue apps
             // rebuilds the displayed list.
-            this.recommendedValrizoApps.CollectionChanged += RecommendedValrizoApps_CollectionChanged;
+            this.allValrizoApps.CollectionChanged += AllValrizoApps_CollectionChanged;
 
             // Must exist before FillValrizoApps, which clears and refills it.
             DisplayedValrizoApps = new ObservableCollection<ValrizoAppAdvancedViewModel>();
@@ -85,7 +85,7 @@ namespace Valrizo.ValrizoInstaller.ViewModel
         /// Any change, even a single add, replaces every wrapper. The selection moves to the first
         /// app, or to null when the list is empty.
         /// </summary>
-        private void RecommendedValrizoApps_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
+        private void AllValrizoApps_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
             FillValrizoApps();
             OnPropertyChanged(nameof(DisplayedValrizoApps));
@@ -95,8 +95,8 @@ namespace Valrizo.ValrizoInstaller.ViewModel
         private void FillValrizoApps()
         {
             DisplayedValrizoApps.Clear();
-            foreach (var recommendedValrizoApp in recommendedValrizoApps)
-                DisplayedValrizoApps.Add(new ValrizoAppAdvancedViewModel(recommendedValrizoApp, this));
+            foreach (var valrizoApp in allValrizoApps)
+                DisplayedValrizoApps.Add(new ValrizoAppAdvancedViewModel(valrizoApp, this));
         }
 
         private void NavigateMethod(string arg)
@@ -172,7 +172,7 @@ namespace Valrizo.ValrizoInstaller.ViewModel
 
         private bool AtLeastOneActionToBeCarriedOut()
         {
-            return recommendedValrizoApps.Any(x => x.RequestedModification != ValrizoAppModification.KeepUnchanged);
+            return allValrizoApps.Any(x => x.RequestedModification != ValrizoAppModification.KeepUnchanged);
         }
 
         public event EventHandler<EventArgs> ItemSelected;

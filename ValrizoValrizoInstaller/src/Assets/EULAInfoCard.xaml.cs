@@ -21,7 +21,7 @@ namespace Valrizo.ValrizoInstaller.Assets
             {
                 EulaWebBrowser.Navigate(appToInstall.EulaHtmlLink);
             }
-            catch (Exception exc)
+            catch (Exception)
             {
                 string htmlNotFound = $@"
             <!DOCTYPE html>

@@ -124,8 +124,8 @@ namespace Valrizo.ValrizoInstaller.Model
         /// <summary>
         /// Each instance creates its own brushes from hex colour strings parsed by ColorConverter.
         /// </summary>
-        public Brush Standard = new SolidColorBrush((System.Windows.Media.Color)ColorConverter.ConvertFromString("#63A0C9"));
-        public Brush Uninstall = new SolidColorBrush((System.Windows.Media.Color)ColorConverter.ConvertFromString("#FF0000"));
+        public Brush Standard = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#63A0C9"));
+        public Brush Uninstall = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#FF0000"));
 
 
 
@@ -140,14 +140,12 @@ namespace Valrizo.ValrizoInstaller.Model
             get
             {
                 if (this.RequestedModification == ValrizoAppModification.Uninstall)
-                    TaskForeground = Uninstall;
+                    return Uninstall;
                 else
-                    TaskForeground = Standard;
-                return TaskForeground;
+                    return Standard;
             }
         }
 
-        private Brush TaskForeground;
         private bool acceptedEula;
     }
 }

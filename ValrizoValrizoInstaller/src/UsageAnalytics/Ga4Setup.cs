@@ -40,7 +40,7 @@ namespace Valrizo.ValrizoInstaller.UsageAnalytics
             _applicationName = "ValrizoInstaller";
 
             Version version = Assembly.GetExecutingAssembly().GetName().Version;
-            _applicationVersion = $"{version.Major}.{version.Minor}"; ;
+            _applicationVersion = $"{version.Major}.{version.Minor}";
         }
 
         public void SendEventToGa(string eventName, int status)

@@ -31,15 +31,14 @@ namespace Valrizo.ValrizoInstaller.ValrizoStorage
             {
                 response.EnsureSuccessStatusCode();
             }
-            catch (HttpRequestException exc)
+            catch (HttpRequestException)
             {
                 return new ProductInfo[0];
             }
 
             string result = await response.Content.ReadAsStringAsync();
 
-            ProductInfo[] deserializeObject = JsonConvert.DeserializeObject<ProductInfo[]>(result);
-            return deserializeObject;
+            return JsonConvert.DeserializeObject<ProductInfo[]>(result);
         }
 
         public async Task<IEnumerable<IVersionInfo>> GetProductVersions(string productId, string language)
@@ -55,15 +54,14 @@ namespace Valrizo.ValrizoInstaller.ValrizoStorage
             {
                 response.EnsureSuccessStatusCode();
             }
-            catch (HttpRequestException exc)
+            catch (HttpRequestException)
             {
                 return new VersionInfo[0];
             }
 
             string result = await response.Content.ReadAsStringAsync();
 
-            VersionInfo[] result1 = JsonConvert.DeserializeObject<VersionInfo[]>(result);
-            return result1;
+            return JsonConvert.DeserializeObject<VersionInfo[]>(result);
         }
 
         public async Task<IEnumerable<IDependencyInfo>> GetProductDependencies(string productId, string language)
@@ -79,15 +77,14 @@ namespace Valrizo.ValrizoInstaller.ValrizoStorage
             {
                 response.EnsureSuccessStatusCode();
             }
-            catch (HttpRequestException exc)
+            catch (HttpRequestException)
             {
                 return new DependencyInfo[0];
             }
 
             string result = await response.Content.ReadAsStringAsync();
 
-            DependencyInfo[] result1 = JsonConvert.DeserializeObject<DependencyInfo[]>(result);
-            return result1;
+            return JsonConvert.DeserializeObject<DependencyInfo[]>(result);
         }
 
         public async Task<IEnumerable<IVersionGroupInfo>> GetVersionGroups(string productId, string language)
@@ -103,15 +100,14 @@ namespace Valrizo.ValrizoInstaller.ValrizoStorage
             {
                 response.EnsureSuccessStatusCode();
             }
-            catch (HttpRequestException exc)
+            catch (HttpRequestException)
             {
                 return new VersionGroupInfo[0];
             }
 
             string result = await response.Content.ReadAsStringAsync();
 
-            VersionGroupInfo[] result1 = JsonConvert.DeserializeObject<VersionGroupInfo[]>(result);
-            return result1;
+            return JsonConvert.DeserializeObject<VersionGroupInfo[]>(result);
         }
 
         public async Task<string> DownloadFile(string url)

@@ -10,8 +10,6 @@ namespace Valrizo.ValrizoInstaller.ViewModel
 {
     internal class AppToInstallInstallationViewModel : INotifyPropertyChanged
     {
-        private Brush TaskForeground;
-
         public Brush Standard =
             new SolidColorBrush(
                 (Color)ColorConverter.ConvertFromString("#63A0C9"));
@@ -109,14 +107,12 @@ namespace Valrizo.ValrizoInstaller.ViewModel
                 // brush.
                 if (RequestedModification == ValrizoAppModification.Uninstall)
                 {
-                    TaskForeground = Uninstall;
+                    return Uninstall;
                 }
                 else
                 {
-                    TaskForeground = Standard;
+                    return Standard;
                 }
-
-                return TaskForeground;
             }
         }
         /// <summary>

@@ -110,9 +110,8 @@ namespace Valrizo.ValrizoInstaller.ViewModel
 
         private bool AllInstalled()
         {
-            // Equivalent to every recommended app being installed. An empty list would give true,
-            // but the selection check stops that case first.
-            return recommendedValrizoApps.All(x => x.Installed ? x.Installed : false);
+            // An empty list would give true, but the selection check stops that case first.
+            return recommendedValrizoApps.All(x => x.Installed);
         }
 
         /// <summary>

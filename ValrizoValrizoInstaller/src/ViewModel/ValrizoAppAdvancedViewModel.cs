@@ -27,7 +27,6 @@ namespace Valrizo.ValrizoInstaller.ViewModel
         public Brush Standard = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#63A0C9"));
         public Brush AlreadyInstalled = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#A4B3C7"));
         public Brush Uninstall = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#FF0000"));
-        private Brush TaskForeground;
  
         private static class CBTaskNames
         {
@@ -132,18 +131,17 @@ namespace Valrizo.ValrizoInstaller.ViewModel
                 // Uninstall was the last selection.
                 if (ValrizoApp.Installed && !ValrizoApp.UpgradeAvailable && Requested == false)
                 {
-                    TaskForeground = AlreadyInstalled;
+                    return AlreadyInstalled;
                 }
                 else if (selectedInstallTask == CBTaskNames.Uninstall)
                 {
-                    TaskForeground = Uninstall;
+                    return Uninstall;
                 }
                 else
                 {
-                    TaskForeground = Standard;
+                    return Standard;
                 }
 
-                return TaskForeground;
             }
         }
 

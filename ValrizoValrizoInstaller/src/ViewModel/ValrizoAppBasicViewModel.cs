@@ -12,7 +12,6 @@ namespace Valrizo.ValrizoInstaller.ViewModel
     public class ValrizoAppBasicViewModel : ValrizoAppViewModel
     {
         private bool? requested = false;
-        private Brush TaskForeground;
         public Brush Standard =  new SolidColorBrush((Color)ColorConverter.ConvertFromString("#63A0C9"));
         public Brush AlreadyInstalled = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#A4B3C7"));
 
@@ -84,13 +83,12 @@ namespace Valrizo.ValrizoInstaller.ViewModel
                 // gets the standard brush.
                 if (ValrizoApp.Installed && Requested == false)
                 {
-                    TaskForeground = AlreadyInstalled;
+                    return AlreadyInstalled;
                 }
                 else
                 {
-                    TaskForeground = Standard;
+                    return Standard;
                 }
-                return TaskForeground;
             }
         }
 

@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
+using System.Linq;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 
@@ -36,6 +37,15 @@ namespace Valrizo.ValrizoInstaller
             }
 
             return 0;
+        }
+
+        /// <summary>
+        /// An add-in is recommended when an installed Autodesk product has its platform and at
+        /// least one of its versions fits an installed product's version.
+        /// </summary>
+        public static bool IsRecommended(IValrizoApp valrizoApp)
+        {
+            return valrizoApp.HasEffect && valrizoApp.ValrizoAppVersions.Any(x => x.HasEffect);
         }
 
         /// <summary>

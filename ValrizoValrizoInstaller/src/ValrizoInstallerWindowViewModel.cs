@@ -469,7 +469,7 @@ namespace Valrizo.ValrizoInstaller
         {
             // The Contains check keeps an app listed once even if AllValrizoApps holds it twice.
             var filteredValrizoApps = AllValrizoApps
-                .Where(x => x.HasEffect && x.ValrizoAppVersions.Any(y => y.HasEffect))
+                .Where(Helpers.IsRecommended)
                 .ToList();
 
             RecommendedValrizoApps.Clear();

@@ -289,7 +289,7 @@ namespace Valrizo.ValrizoInstaller.ViewModel
                             recommendedValrizoApps.Add(valrizoApp);
                             break;
                         case ValrizoAppsFilterEnum.Recommended:
-                            if (valrizoApp.HasEffect && valrizoApp.ValrizoAppVersions.Any(x => x.HasEffect))
+                            if (Helpers.IsRecommended(valrizoApp))
                             {
                                 recommendedValrizoApps.Add(valrizoApp);
                             }
